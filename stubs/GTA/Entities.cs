@@ -238,12 +238,9 @@ namespace GTA
     {
         public enum CopyTemplate { NotScaredOutdoor, NotScaredIndoor, CopCombatAbility, AverageCombatAbility }
 
-        DecisionMaker(CopyTemplate template) { Template = template; }
+        public static DecisionMaker CopyBehavior(CopyTemplate template) { return new DecisionMaker(); }
+        public static DecisionMaker CopyCombat(CopyTemplate template) { return new DecisionMaker(); }
 
-        public static DecisionMaker CopyBehavior(CopyTemplate template) { return new DecisionMaker(template); }
-        public static DecisionMaker CopyCombat(CopyTemplate template) { return new DecisionMaker(template); }
-
-        public CopyTemplate Template { get; private set; }
         public bool CanChangeTarget { get; set; }
         public int Caution { get; set; }
         public int FireRate { get; set; }
