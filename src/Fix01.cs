@@ -349,10 +349,12 @@ public class Fix01 : Script
         else
         {
             // Leaving the vehicle resets mode 1, so the next drive starts again from the spawn
-            // step. The spawned cars are emptied and forgotten, not deleted.
+            // step. The spawned cars are emptied and forgotten, not deleted, and the player's car
+            // gets damage back before it is forgotten.
             this.bj1 = 0; this.bj2 = 0; this.bj3 = 0;
             if (this.myVeh != null)
             {
+                TankVehicle(this.myVeh, false);
                 this.myVeh.EveryoneLeaveVehicle();
                 this.myVeh = null;
             }
@@ -730,9 +732,9 @@ public class Fix01 : Script
                         }
                         else
                         {
-                            // After the player leaves, the remembered car gets damage back. This
-                            // block runs before flowjob, which clears myVeh once the player is on
-                            // foot.
+                            // After the player leaves, the remembered car gets damage back. Off
+                            // this check, flowjob gives it back when it clears myVeh on the first
+                            // tick on foot.
                             if (this.myVeh!=null)
                             {
                                 try

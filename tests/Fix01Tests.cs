@@ -334,6 +334,14 @@ public class Fix01Tests : IDisposable
         Press(Keys.I, Keys.LControlKey);
         Ticks(4);
         Assert.True(car.CanBeDamaged && car.CanBeVisiblyDamaged);
+        // Left on a tick between two checks, the car still gets damage back.
+        Press(Keys.I, Keys.LControlKey);
+        Ticks(4);
+        Assert.False(car.CanBeDamaged);
+        Ticks(1);
+        Me.LeaveVehicle();
+        Ticks(4);
+        Assert.True(car.CanBeDamaged && car.CanBeVisiblyDamaged);
     }
 
     [Fact]
