@@ -547,7 +547,7 @@ public class Fix01 : Script
                 if (this.rt > 4)
                 {
                     this.rt = 0;
-                    if (this.sePed[0] != null)
+                    if (Exists(this.sePed[0]))
                     {
                         // Re-reads the player's car on each update, so the guards follow a change
                         // of car.
@@ -592,7 +592,7 @@ public class Fix01 : Script
                     // The third car follows with its own shorter tiers: above 25 units the
                     // player's speed plus 17 near the car, above 12 plus 3 toward a point within 8
                     // units.
-                    if (this.sePed[4] != null)
+                    if (Exists(this.sePed[4]))
                     {
                         this.myVeh = this.Player.Character.CurrentVehicle;
                         if (this.myVeh != null)

@@ -439,6 +439,15 @@ public class Fix01Tests : IDisposable
         Me.Position = Beside(third, 20);
         Ticks(5);
         AssertDrive(driver, car, 8, 13);
+        // The game deletes both drivers once they die; steering goes on without spawning cars.
+        foreach (Ped p in new[] { Guards.First(), driver })
+        {
+            p.Die();
+            World.Peds.Remove(p);
+        }
+        Me.Position = new Vector3(100, 0, 0);
+        Ticks(10);
+        Assert.Equal(3, World.Vehicles.Count);
     }
 
     [Fact]

@@ -174,7 +174,7 @@ namespace GTA
         }
     }
 
-    /// <summary>A ped's orders, oldest first; ClearAll drops them.</summary>
+    /// <summary>A ped's orders, oldest first; ClearAll drops them. A ped the world no longer holds takes none.</summary>
     public class Tasks
     {
         readonly Ped ped;
@@ -184,17 +184,23 @@ namespace GTA
 
         public bool AlwaysKeepTask { get; set; }
 
-        public void ClearAll() { Orders.Clear(); }
+        public void ClearAll() { Live().Orders.Clear(); }
 
         public void EnterVehicle(Vehicle vehicle, VehicleSeat seat)
         {
-            Orders.Add("EnterVehicle " + vehicle.Name + " " + seat);
+            Live().Orders.Add("EnterVehicle " + vehicle.Name + " " + seat);
             if (seat != VehicleSeat.None) vehicle.Seat(ped, seat);
         }
 
         public void DriveTo(Vehicle vehicle, Vector3 target, float speed, bool a, bool b)
         {
-            Orders.Add("DriveTo " + target.ToString(" ") + " at " + speed.ToString(CultureInfo.InvariantCulture));
+            Live().Orders.Add("DriveTo " + target.ToString(" ") + " at " + speed.ToString(CultureInfo.InvariantCulture));
+        }
+
+        Tasks Live()
+        {
+            if (ped != null && !ped.Exists()) throw new InvalidOperationException("The ped no longer exists.");
+            return this;
         }
 
         public void PerformSequence(TaskSequence sequence) { Orders.AddRange(sequence.AddTask.Orders); }
