@@ -1685,10 +1685,9 @@ public class Fix01 : Script
                                             flowtxt += ";not my car..";
                                         }
 
-                                        // When a guard already drives the car, this guard takes a
-                                        // free seat. If none is free a hellfury is spawned nearby,
-                                        // and because isok is still false the guard is then sent
-                                        // to the driver seat below anyway.
+                                        // When a guard or the player already drives the car, this
+                                        // guard takes a free seat. If none is free a hellfury is
+                                        // spawned nearby and the guard is sent nowhere this call.
                                         if (!isok)
                                         {
                                             VehicleSeat vsss = tcar.GetFreeSeat();
@@ -1705,6 +1704,7 @@ public class Fix01 : Script
                                                 GTA.Vehicle tvv = GTA.World.CreateVehicle("hellfury", tp.Position.Around(4));
                                                 tvv.NoLongerNeeded();
                                                 flowtxt += "; make a hell..";
+                                                continue;
                                             }
                                         }
                                     }

@@ -489,6 +489,16 @@ public class Fix01Tests : IDisposable
     }
 
     [Fact]
+    public void ModeTwoGuardFindingThePlayersCarFullLeavesHimDriving()
+    {
+        Vehicle car = Drive(2, 4);
+        Ticks(1);
+        Assert.Same(Me, car.GetPedOnSeat(VehicleSeat.Driver));
+        Assert.False(Guards.Last().isInVehicle());
+        Assert.Single(World.Vehicles, v => v.Name == "hellfury");
+    }
+
+    [Fact]
     public void ModeTwoSpawnsAnNrg900BesideAGuardWithNoDriveableCarNear()
     {
         Drive(2, 2);
