@@ -1653,9 +1653,9 @@ public class Fix01 : Script
                     }
                     // Looks for the nearest vehicle within 15 units of this guard.
                     GTA.Vehicle tcar = GTA.World.GetClosestVehicle(tp.Position, 15);
-                    tcar.NoLongerNeeded();
                     if (tcar != null)
                     {
+                        tcar.NoLongerNeeded();
                         if (tcar.Exists())
                         {
                             // Only driveable vehicles are used; otherwise the guard falls through
