@@ -134,7 +134,7 @@ public class Fix01 : Script
     protected int ctm = 0;
 
     /// <summary>
-    /// Guard driving mode, cycled by ChangeGuadrsDrive: 0 keeps them on foot, 1 uses flowjob's
+    /// Guard driving mode, cycled by ChangeGuardsDrive: 0 keeps them on foot, 1 uses flowjob's
     /// spawned cars, and 2 uses FlowJob2.
     /// </summary>
     protected int gdc = 0;
@@ -688,21 +688,21 @@ public class Fix01 : Script
             // released, and the rest go to the back of the queue.
             if (this.ddped.Count > 0)
             {
-                Ped ttt = this.ddped.Dequeue();
-                if (ttt.isDead)
+                Ped enemy = this.ddped.Dequeue();
+                if (enemy.isDead)
                 {
-                    ttt.NoLongerNeeded();
+                    enemy.NoLongerNeeded();
                 }
                 else
                 {
-                    if ((ttt.Position - this.Player.Character.Position).Length() > 200)
+                    if ((enemy.Position - this.Player.Character.Position).Length() > 200)
                     {
-                        ttt.Die();
-                        ttt.NoLongerNeeded();
+                        enemy.Die();
+                        enemy.NoLongerNeeded();
                     }
                     else
                     {
-                        this.ddped.Enqueue(ttt);
+                        this.ddped.Enqueue(enemy);
                     }
 
                 }
@@ -849,7 +849,7 @@ public class Fix01 : Script
     /// Cycles gdc from 0 to 1 to 2 and back to 0, then shows the new mode. Mode 1 keeps its own
     /// state until the player next leaves the vehicle.
     /// </summary>
-    protected void ChangeGuadrsDrive()
+    protected void ChangeGuardsDrive()
     {
         this.gdc++;
         if (this.gdc > 2)
@@ -1170,36 +1170,36 @@ public class Fix01 : Script
     /// </summary>
     protected void MakeAEmp()
     {
-        GTA.Ped Tk2 = GTA.World.CreatePed("M_Y_Tourist_02", this.Player.Character.Position.Around(12), GTA.RelationshipGroup.Gang_Italian);
+        GTA.Ped enemy = GTA.World.CreatePed("M_Y_Tourist_02", this.Player.Character.Position.Around(12), GTA.RelationshipGroup.Gang_Italian);
         // Gives it the player's current room so it appears in the same interior.
-        Tk2.CurrentRoom = this.Player.Character.CurrentRoom;
-        Tk2.WillDoDrivebys = true;
-        Tk2.PriorityTargetForEnemies = true;
-        Tk2.DuckWhenAimedAtByGroupMember = false;
-        Tk2.AlwaysDiesOnLowHealth = true;
-        Tk2.SetPathfinding(true, true, true);
+        enemy.CurrentRoom = this.Player.Character.CurrentRoom;
+        enemy.WillDoDrivebys = true;
+        enemy.PriorityTargetForEnemies = true;
+        enemy.DuckWhenAimedAtByGroupMember = false;
+        enemy.AlwaysDiesOnLowHealth = true;
+        enemy.SetPathfinding(true, true, true);
 
-        Tk2.Health = 350;
-        Tk2.Armor = 150;
+        enemy.Health = 350;
+        enemy.Armor = 150;
 
         // The first call gives a shotgun, the second an MP5, and so on alternately.
         if (this.epw)
         {
-            Tk2.Weapons.FromType(Weapon.SMG_MP5).Ammo = 200;
-            Tk2.Weapons.Select(Weapon.SMG_MP5);
+            enemy.Weapons.FromType(Weapon.SMG_MP5).Ammo = 200;
+            enemy.Weapons.Select(Weapon.SMG_MP5);
         }
         else
         {
-            Tk2.Weapons.FromType(Weapon.Shotgun_Basic).Ammo = 200;
-            Tk2.Weapons.Select(Weapon.Shotgun_Basic);
+            enemy.Weapons.FromType(Weapon.Shotgun_Basic).Ammo = 200;
+            enemy.Weapons.Select(Weapon.Shotgun_Basic);
         }
         this.epw = !this.epw;
 
 
-        Tk2.Money = 20000;
-        Tk2.Enemy = true;
-        Tk2.Task.PerformSequence(this.meTask);
-        ddped.Enqueue(Tk2);
+        enemy.Money = 20000;
+        enemy.Enemy = true;
+        enemy.Task.PerformSequence(this.meTask);
+        ddped.Enqueue(enemy);
 
         GTA.Game.DisplayText("BLADE: Now you have a new Enemy.");
     }
@@ -1420,7 +1420,7 @@ public class Fix01 : Script
     {
         if (isKeyPressed(this.UseKeys.Lshift))
         {
-            ChangeGuadrsDrive();
+            ChangeGuardsDrive();
         }
         else if (isKeyPressed(this.UseKeys.Lctrl))
         {
@@ -1609,33 +1609,33 @@ public class Fix01 : Script
                         GTA.Vehicle bv = tp.CurrentVehicle;
                         // The order goes to whoever drives the guard's car, which may be another
                         // guard or a ped already at the wheel.
-                        GTA.Ped tv = bv.GetPedOnSeat(VehicleSeat.Driver);
+                        GTA.Ped driver = bv.GetPedOnSeat(VehicleSeat.Driver);
                         if (Exists(this.myVeh))
                         {
-                            if (tv != null)
+                            if (driver != null)
                             {
-                                if (tv.Exists())
+                                if (driver.Exists())
                                 {
                                     // Tiers: above 32 units the player's speed plus 22 near the
                                     // car, above 22 plus 16, above 12 plus 5 toward a point within
                                     // 7.6 units. At 12 or less no new order is given.
                                     if ((this.myVeh.Position - bv.Position).Length() > 32)
                                     {
-                                        tv.Task.ClearAll();
-                                        tv.Task.AlwaysKeepTask = true;
-                                        tv.Task.DriveTo(bv, this.myVeh.Position.Around(1f), this.myVeh.Speed + 22, false, true);
+                                        driver.Task.ClearAll();
+                                        driver.Task.AlwaysKeepTask = true;
+                                        driver.Task.DriveTo(bv, this.myVeh.Position.Around(1f), this.myVeh.Speed + 22, false, true);
                                     }
                                     else if ((this.myVeh.Position - bv.Position).Length() > 22)
                                     {
-                                        tv.Task.ClearAll();
-                                        tv.Task.AlwaysKeepTask = true;
-                                        tv.Task.DriveTo(bv, this.myVeh.Position.Around(2f), this.myVeh.Speed + 16, false, true);
+                                        driver.Task.ClearAll();
+                                        driver.Task.AlwaysKeepTask = true;
+                                        driver.Task.DriveTo(bv, this.myVeh.Position.Around(2f), this.myVeh.Speed + 16, false, true);
                                     }
                                     else if ((this.myVeh.Position - bv.Position).Length() > 12)
                                     {
-                                        tv.Task.ClearAll();
-                                        tv.Task.AlwaysKeepTask = true;
-                                        tv.Task.DriveTo(bv, this.myVeh.Position.Around(7.6f), this.myVeh.Speed + 5, false, true);
+                                        driver.Task.ClearAll();
+                                        driver.Task.AlwaysKeepTask = true;
+                                        driver.Task.DriveTo(bv, this.myVeh.Position.Around(7.6f), this.myVeh.Speed + 5, false, true);
                                     }
                                 }
                             }
@@ -1690,12 +1690,12 @@ public class Fix01 : Script
                                         // spawned nearby and the guard is sent nowhere this call.
                                         if (!isok)
                                         {
-                                            VehicleSeat vsss = tcar.GetFreeSeat();
-                                            if (Exists(vsss))
+                                            VehicleSeat freeSeat = tcar.GetFreeSeat();
+                                            if (Exists(freeSeat))
                                             {
                                                 tp.Task.ClearAll();
                                                 tp.Task.AlwaysKeepTask = true;
-                                                tp.Task.EnterVehicle(tcar, vsss);
+                                                tp.Task.EnterVehicle(tcar, freeSeat);
                                                 flowtxt += "; in our car..";
                                                 isok = true;
                                             }
