@@ -6,8 +6,8 @@
  * Wudi is set, made invincible, and dead members are dropped a few ticks apart. flowjob is the
  * per-tick driving logic: in mode 1 it spawns up to two cars for guards and steers their drivers
  * toward the player's car, and in mode 2 FlowJob2 has guards take nearby cars instead. Counters
- * such as rr, rb, rv, ctm and FJ2J limit work to every few ticks, and two queues hold planted
- * bombs and spawned enemies for later detonation or cleanup.
+ * such as deadGuardTick, ammoTick, tankTick, startTicks and flowJob2Calls limit work to every few
+ * ticks, and two queues hold planted bombs and spawned enemies for later detonation or cleanup.
  */
 using System;
 using System.Collections.Generic;
@@ -66,25 +66,25 @@ public class Fix01 : Script
     /// Tick counter: once it passes 2, Tick removes at most one dead guard, so this happens every
     /// third tick.
     /// </summary>
-    protected int rr = 0;
+    protected int deadGuardTick = 0;
 
     /// <summary>
     /// Tick counter for the player's ammo refill while NikoWudi is on: ammo is reset every fourth
     /// tick.
     /// </summary>
-    protected int rb = 0;
+    protected int ammoTick = 0;
 
     /// <summary>
     /// Tick counter that limits the armoured-vehicle check to every fourth tick, about once per 960
     /// ms at a 240 ms interval.
     /// </summary>
-    protected int rv = 0;
+    protected int tankTick = 0;
 
     /// <summary>
     /// Alternates the enemy weapon in MakeAEmp: false gives a shotgun, true an MP5, and the flag
     /// flips after each spawn.
     /// </summary>
-    protected bool epw = false;
+    protected bool enemyGetsMp5 = false;
     /// <summary>
     /// Vehicle the player was last seen in. Tick, flowjob and FlowJob2 set it, and flowjob clears
     /// it on every tick the player is on foot.
@@ -114,14 +114,15 @@ public class Fix01 : Script
     protected GTA.Ped[] sePed = new GTA.Ped[6];
 
     /// <summary>
-    /// Mode-1 state: bj1 counts ticks spent in a vehicle, bj3 marks that cars were spawned, bj2
-    /// marks the steering phase, and rt times the waits inside each phase. flowjob sets bj1, bj2
-    /// and bj3 back to zero whenever the player is on foot.
+    /// Mode-1 state: vehicleTicks counts ticks spent in a vehicle, carsSpawned marks that cars were
+    /// spawned, steerPhase marks the steering phase, and waitTicks times the waits inside each
+    /// phase. flowjob sets vehicleTicks, steerPhase and carsSpawned back to zero whenever the
+    /// player is on foot.
     /// </summary>
-    protected int bj1 = 0;
-    protected int bj2 = 0;
-    protected int bj3 = 0;
-    protected int rt = 0;
+    protected int vehicleTicks = 0;
+    protected int steerPhase = 0;
+    protected int carsSpawned = 0;
+    protected int waitTicks = 0;
 
     /// <summary>
     /// flowjob increments this up to 20 and never past it.
@@ -131,19 +132,19 @@ public class Fix01 : Script
     /// <summary>
     /// Counts the first 16 ticks; on the 16th, Tick loads the key bindings.
     /// </summary>
-    protected int ctm = 0;
+    protected int startTicks = 0;
 
     /// <summary>
     /// Guard driving mode, cycled by ChangeGuardsDrive: 0 keeps them on foot, 1 uses flowjob's
     /// spawned cars, and 2 uses FlowJob2.
     /// </summary>
-    protected int gdc = 0;
+    protected int guardsDrive = 0;
 
     /// <summary>
     /// Model of the third guard car. ChangeThGuardCar swaps it between two models, and it is read
     /// only when flowjob spawns thVeh.
     /// </summary>
-    protected string thvn = "feltzer";
+    protected string thirdCarModel = "feltzer";
 
     /// <summary>
     /// Vehicles with planted bombs, oldest first. PutCarBoom keeps at most eight, and
@@ -155,7 +156,7 @@ public class Fix01 : Script
     /// Enemies from MakeAEmp awaiting cleanup; Tick inspects one of them per tick in round-robin
     /// order.
     /// </summary>
-    protected System.Collections.Generic.Queue<GTA.Ped> ddped = new Queue<GTA.Ped>();
+    protected System.Collections.Generic.Queue<GTA.Ped> enemies = new Queue<GTA.Ped>();
 
     /// <summary>
     /// Key bindings: a freshly constructed CusKey until Tick replaces it with CusKey.LoadXML on the
@@ -254,7 +255,7 @@ public class Fix01 : Script
     /// Counts FlowJob2 calls made while the player is in a vehicle. When it passes 3, guard drivers
     /// are re-steered and it resets, so steering happens on every fourth such call.
     /// </summary>
-    protected int FJ2J = 0;
+    protected int flowJob2Calls = 0;
 
     /// <summary>
     /// Sets the tick rate, tunes the player's group, builds the enemy task sequence and clones the
@@ -325,8 +326,8 @@ public class Fix01 : Script
 
     /// <summary>
     /// Runs once per tick from Tick, after the guard upkeep. It first handles the on-foot case,
-    /// then picks the driving mode from gdc. In mode 1 it walks a state machine: wait about two
-    /// seconds in a vehicle, spawn cars and send guards to them, wait for boarding, then keep
+    /// then picks the driving mode from guardsDrive. In mode 1 it walks a state machine: wait about
+    /// two seconds in a vehicle, spawn cars and send guards to them, wait for boarding, then keep
     /// steering both drivers toward the player's car.
     /// </summary>
     protected void flowjob()
@@ -336,14 +337,14 @@ public class Fix01 : Script
             this.hh++;
         }
 
-        // bj1 counts ticks spent in a vehicle; past 2000 it drops back to 2, so it never grows
-        // without bound.
+        // vehicleTicks counts ticks spent in a vehicle; past 2000 it drops back to 2, so it never
+        // grows without bound.
         if(this.Player.Character.isInVehicle())
         {
-            this.bj1++;
-            if (this.bj1 > 2000)
+            this.vehicleTicks++;
+            if (this.vehicleTicks > 2000)
             {
-                this.bj1 = 2;
+                this.vehicleTicks = 2;
             }
         }
         else
@@ -351,7 +352,7 @@ public class Fix01 : Script
             // Leaving the vehicle resets mode 1, so the next drive starts again from the spawn
             // step. The spawned cars are emptied and forgotten, not deleted, and the player's car
             // gets damage back before it is forgotten.
-            this.bj1 = 0; this.bj2 = 0; this.bj3 = 0;
+            this.vehicleTicks = 0; this.steerPhase = 0; this.carsSpawned = 0;
             if (this.myVeh != null)
             {
                 TankVehicle(this.myVeh, false);
@@ -393,13 +394,13 @@ public class Fix01 : Script
         
         
         //模式	
-        if (this.gdc<1)
+        if (this.guardsDrive<1)
         {
             // Mode 0 keeps guards on foot, so nothing beyond the on-foot handling above runs.
             return;
         }
         // Mode 2 hands control to FlowJob2 and skips the mode-1 state machine.
-        if(this.gdc>1)
+        if(this.guardsDrive>1)
         {
             FlowJob2();
             return;
@@ -408,14 +409,15 @@ public class Fix01 : Script
         try
         {
 
-            // First phase: bj2 and bj3 are both zero and nothing has been spawned yet.
-            if (this.bj2 == 0)
+            // First phase: steerPhase and carsSpawned are both zero and nothing has been spawned
+            // yet.
+            if (this.steerPhase == 0)
             {
-                if (this.bj3 == 0)
+                if (this.carsSpawned == 0)
                 {
                     // Waits until the player has been in a vehicle for 8 ticks, about 1.9 s, so
                     // brief entries do not spawn cars.
-                    if (this.bj1 < 8)
+                    if (this.vehicleTicks < 8)
                     {
                         return;
                     }
@@ -450,8 +452,8 @@ public class Fix01 : Script
                         this.seVeh.Color1 = GTA.Color.TaxiYellow2;
                         this.seVeh.Color2 = GTA.Color.Black;
                         this.seVeh.NoLongerNeeded();
-                        // If the spawned car does not exist, bj3 stays 0 and the whole collection
-                        // is retried on the next tick.
+                        // If the spawned car does not exist, carsSpawned stays 0 and the whole
+                        // collection is retried on the next tick.
                         if (this.seVeh.Exists())
                         {
 
@@ -483,9 +485,9 @@ public class Fix01 : Script
                                 this.sePed[3].Task.EnterVehicle(this.seVeh, VehicleSeat.RightRear);
                             }
 
-                            // Moves on to the boarding wait, which rt times from zero.
-                            this.rt = 0;
-                            this.bj3++;
+                            // Moves on to the boarding wait, which waitTicks times from zero.
+                            this.waitTicks = 0;
+                            this.carsSpawned++;
                         }
                     }
 
@@ -493,7 +495,7 @@ public class Fix01 : Script
                     // the driver and leaves sePed[5] null, so only one guard boards it.
                     if (seatp > 4)
                     {
-                        this.thVeh = GTA.World.CreateVehicle(this.thvn, this.Player.Character.Position.Around(8.2f));
+                        this.thVeh = GTA.World.CreateVehicle(this.thirdCarModel, this.Player.Character.Position.Around(8.2f));
                         this.thVeh.Color1 = GTA.Color.TaxiYellow;
                         this.thVeh.Color2 = GTA.Color.Black;
                         this.thVeh.NoLongerNeeded();
@@ -522,15 +524,16 @@ public class Fix01 : Script
                 else
                 {
                     
-                        // Second phase: about eleven ticks (roughly 2.6 s) for guards to board. rt
-                        // is then set to 1 and bj2 moves the machine to the steering phase.
-                        this.rt++;
-                        if (this.rt > 10)
+                        // Second phase: about eleven ticks (roughly 2.6 s) for guards to board.
+                        // waitTicks is then set to 1 and steerPhase moves the machine to the
+                        // steering phase.
+                        this.waitTicks++;
+                        if (this.waitTicks > 10)
                         {
-                            this.rt = 1;
+                            this.waitTicks = 1;
 
-                            this.bj3 = 1;
-                            this.bj2++;
+                            this.carsSpawned = 1;
+                            this.steerPhase++;
                         }
                     
                     
@@ -539,14 +542,14 @@ public class Fix01 : Script
             }
             else
             {
-                // Steering phase: drivers are re-steered every fifth tick. rt enters at 1, so the
-                // first update comes four ticks after boarding ends and later ones five ticks
-                // apart.
-                this.bj2 = 1;
-                this.rt++;
-                if (this.rt > 4)
+                // Steering phase: drivers are re-steered every fifth tick. waitTicks enters at 1,
+                // so the first update comes four ticks after boarding ends and later ones five
+                // ticks apart.
+                this.steerPhase = 1;
+                this.waitTicks++;
+                if (this.waitTicks > 4)
                 {
-                    this.rt = 0;
+                    this.waitTicks = 0;
                     if (Exists(this.sePed[0]))
                     {
                         // Re-reads the player's car on each update, so the guards follow a change
@@ -635,7 +638,7 @@ public class Fix01 : Script
             this.seVeh.Color2 = GTA.Color.Black;
             this.seVeh.NoLongerNeeded();
 
-            this.thVeh = GTA.World.CreateVehicle(this.thvn, this.Player.Character.Position.Around(8.2f));
+            this.thVeh = GTA.World.CreateVehicle(this.thirdCarModel, this.Player.Character.Position.Around(8.2f));
             this.thVeh.Color1 = GTA.Color.TaxiYellow;
             this.thVeh.Color2 = GTA.Color.Black;
             this.thVeh.NoLongerNeeded();
@@ -667,10 +670,10 @@ public class Fix01 : Script
                     this.Player.Character.Armor = 1000;
 
                     // Ammo in the current weapon is reset to 8000 on every fourth tick.
-                    rb++;
-                    if (rb > 3)
+                    ammoTick++;
+                    if (ammoTick > 3)
                     {
-                        rb = 0;
+                        ammoTick = 0;
                         Player.Character.Weapons.Current.Ammo = 8000;
                     }
                 }
@@ -686,9 +689,9 @@ public class Fix01 : Script
             // Checks one queued enemy per tick, so with three queued each is looked at every third
             // tick. Dead enemies are released, living ones more than 200 units away are killed and
             // released, and the rest go to the back of the queue.
-            if (this.ddped.Count > 0)
+            if (this.enemies.Count > 0)
             {
-                Ped enemy = this.ddped.Dequeue();
+                Ped enemy = this.enemies.Dequeue();
                 if (enemy.isDead)
                 {
                     enemy.NoLongerNeeded();
@@ -702,7 +705,7 @@ public class Fix01 : Script
                     }
                     else
                     {
-                        this.ddped.Enqueue(enemy);
+                        this.enemies.Enqueue(enemy);
                     }
 
                 }
@@ -712,10 +715,10 @@ public class Fix01 : Script
             try
             {
                 // The block below runs on every fourth tick only.
-                rv++;
-                if (rv > 3)
+                tankTick++;
+                if (tankTick > 3)
                 {
-                    rv = 0;
+                    tankTick = 0;
 
                     if (this.tankveh)
                     {
@@ -770,10 +773,10 @@ public class Fix01 : Script
                 // Every third tick removes at most one dead guard. The loop stops right after the
                 // removal so it never goes on over a group it has just changed, so several dead
                 // guards are removed one per three ticks.
-                rr++;
-                if (rr > 2)
+                deadGuardTick++;
+                if (deadGuardTick > 2)
                 {
-                    rr = 0;
+                    deadGuardTick = 0;
 
                     foreach (GTA.Ped tp in this.PlayerGroup)
                     {
@@ -800,13 +803,13 @@ public class Fix01 : Script
             flowjob();
 
 
-            // Loads the key bindings once, on the 16th tick, about 3.8 s after start. ctm stays at
-            // 16 afterwards, so the load never repeats; on failure the old bindings stay and the
-            // error is shown.
-            if (this.ctm < 16)
+            // Loads the key bindings once, on the 16th tick, about 3.8 s after start. startTicks
+            // stays at 16 afterwards, so the load never repeats; on failure the old bindings stay
+            // and the error is shown.
+            if (this.startTicks < 16)
             {
-                this.ctm++;
-                if (this.ctm == 16)
+                this.startTicks++;
+                if (this.startTicks == 16)
                 {
                     try
                     {
@@ -834,34 +837,34 @@ public class Fix01 : Script
     /// </summary>
     protected void ChangeThGuardCar()
     {
-        if (this.thvn == "perennial2")
+        if (this.thirdCarModel == "perennial2")
         {
-            thvn = "feltzer";
+            thirdCarModel = "feltzer";
         }
         else
         {
-            thvn = "perennial2";
+            thirdCarModel = "perennial2";
         }
-        GTA.Game.DisplayText("BLADE: Third car is " + thvn);
+        GTA.Game.DisplayText("BLADE: Third car is " + thirdCarModel);
     }
 
     /// <summary>
-    /// Cycles gdc from 0 to 1 to 2 and back to 0, then shows the new mode. Mode 1 keeps its own
-    /// state until the player next leaves the vehicle.
+    /// Cycles guardsDrive from 0 to 1 to 2 and back to 0, then shows the new mode. Mode 1 keeps its
+    /// own state until the player next leaves the vehicle.
     /// </summary>
     protected void ChangeGuardsDrive()
     {
-        this.gdc++;
-        if (this.gdc > 2)
+        this.guardsDrive++;
+        if (this.guardsDrive > 2)
         {
-            this.gdc = 0;
+            this.guardsDrive = 0;
 
         }
-        if (this.gdc < 1)
+        if (this.guardsDrive < 1)
         {
             GTA.Game.DisplayText("BLADE: Your Guards always on foot now.");
         }
-        else if (this.gdc > 1)
+        else if (this.guardsDrive > 1)
         {
             GTA.Game.DisplayText("BLADE: Your Guards will drive car now, with Func2.");
         }
@@ -1165,7 +1168,7 @@ public class Fix01 : Script
 
     /// <summary>
     /// Spawns a hostile ped near the player and arms it with a weapon that alternates between
-    /// calls. It then starts the shared meTask sequence and queues the ped in ddped, so Tick
+    /// calls. It then starts the shared meTask sequence and queues the ped in enemies, so Tick
     /// disposes of it once it dies or is more than 200 units away.
     /// </summary>
     protected void MakeAEmp()
@@ -1183,7 +1186,7 @@ public class Fix01 : Script
         enemy.Armor = 150;
 
         // The first call gives a shotgun, the second an MP5, and so on alternately.
-        if (this.epw)
+        if (this.enemyGetsMp5)
         {
             enemy.Weapons.FromType(Weapon.SMG_MP5).Ammo = 200;
             enemy.Weapons.Select(Weapon.SMG_MP5);
@@ -1193,13 +1196,13 @@ public class Fix01 : Script
             enemy.Weapons.FromType(Weapon.Shotgun_Basic).Ammo = 200;
             enemy.Weapons.Select(Weapon.Shotgun_Basic);
         }
-        this.epw = !this.epw;
+        this.enemyGetsMp5 = !this.enemyGetsMp5;
 
 
         enemy.Money = 20000;
         enemy.Enemy = true;
         enemy.Task.PerformSequence(this.meTask);
-        ddped.Enqueue(enemy);
+        enemies.Enqueue(enemy);
 
         GTA.Game.DisplayText("BLADE: Now you have a new Enemy.");
     }
@@ -1570,10 +1573,10 @@ public class Fix01 : Script
 
 
     /// <summary>
-    /// Mode-2 driving, called by flowjob every tick while gdc is 2 and acting only while the player
-    /// is in a vehicle. Guards already in a car have that car's driver steered toward the player's
-    /// car every fourth call. Guards on foot are sent into the nearest car within 15 units, or have
-    /// a vehicle spawned beside them.
+    /// Mode-2 driving, called by flowjob every tick while guardsDrive is 2 and acting only while
+    /// the player is in a vehicle. Guards already in a car have that car's driver steered toward
+    /// the player's car every fourth call. Guards on foot are sent into the nearest car within 15
+    /// units, or have a vehicle spawned beside them.
     /// </summary>
     protected void FlowJob2()
     {
@@ -1589,7 +1592,7 @@ public class Fix01 : Script
             }
             // Incremented before the loop and reset after it, so every member sees the same value
             // and steering happens on the call where it reaches 4.
-            this.FJ2J++;
+            this.flowJob2Calls++;
 
             foreach(GTA.Ped tp in this.PlayerGroup)
             {
@@ -1603,7 +1606,7 @@ public class Fix01 : Script
                 if (tp.isInVehicle())
                 {
 
-                    if (this.FJ2J > 3)
+                    if (this.flowJob2Calls > 3)
                     {
                         this.myVeh = this.Player.Character.CurrentVehicle;
                         GTA.Vehicle bv = tp.CurrentVehicle;
@@ -1765,9 +1768,9 @@ public class Fix01 : Script
             }
             // Reset after all members have been handled, so the four-call steering cycle starts
             // again.
-            if (this.FJ2J > 3)
+            if (this.flowJob2Calls > 3)
             {
-                this.FJ2J = 0;
+                this.flowJob2Calls = 0;
             }
 
         }
