@@ -64,7 +64,7 @@ public class CusKey
             XmlSerializer serializer = new XmlSerializer(typeof(CusKey));
             serializer.Serialize(filestrm, newCfg);
          }
-         return newCfg;;
+         return newCfg;
       }
    }
 

@@ -156,7 +156,7 @@ public class Fix01 : Script
     /// Enemies from MakeAEmp awaiting cleanup; Tick inspects one of them per tick in round-robin
     /// order.
     /// </summary>
-    protected System.Collections.Generic.Queue<GTA.Ped> enemies = new Queue<GTA.Ped>();
+    protected Queue<GTA.Ped> enemies = new Queue<GTA.Ped>();
 
     /// <summary>
     /// Key bindings: a freshly constructed CusKey until Tick replaces it with CusKey.LoadXML on the
@@ -813,8 +813,7 @@ public class Fix01 : Script
                 {
                     try
                     {
-                        CusKey tcs = CusKey.LoadXML();
-                        this.UseKeys = tcs;
+                        this.UseKeys = CusKey.LoadXML();
                     }
                     catch(Exception ex)
                     {
@@ -893,7 +892,6 @@ public class Fix01 : Script
                     if (tm.Exists())
                     {
                         tm.Explode();
-                        tm = null;
                     }
                 }
             }
@@ -959,9 +957,6 @@ public class Fix01 : Script
                 tt += "\r\n This Car is " + btveh.Name;
             }
         }
-
-        btveh = null;
-        btp = null;
 
         GTA.Game.DisplayText(tt);
     }
@@ -1150,10 +1145,6 @@ public class Fix01 : Script
 
             invv.Health = 5000;
         }
-        else
-        {
-
-        }
     }
 
     /// <summary>
@@ -1327,7 +1318,7 @@ public class Fix01 : Script
         this.PedIndex = ts;
         this.PedModel = this.PedNames[this.PedIndex];
 
-        GTA.Game.DisplayText("BLADE: CurPed is " + this.PedNames[this.PedIndex].ToString());
+        GTA.Game.DisplayText("BLADE: CurPed is " + this.PedNames[this.PedIndex]);
 
     }
 
@@ -1348,7 +1339,7 @@ public class Fix01 : Script
         this.CarIndex = ts;
         this.CarModel = this.CarNames[this.CarIndex];
 
-        GTA.Game.DisplayText("BLADE: CurCar is " + this.CarNames[this.CarIndex].ToString());
+        GTA.Game.DisplayText("BLADE: CurCar is " + this.CarNames[this.CarIndex]);
 
     }
 
