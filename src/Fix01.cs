@@ -366,7 +366,7 @@ public class Fix01 : Script
             }
 
             // Clears the seat assignments so the next drive does not steer peds from the last one.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < this.sePed.Length; i++)
             {
                 if (this.sePed[i] != null)
                 {
@@ -436,7 +436,7 @@ public class Fix01 : Script
                             {
                                 this.sePed[seatp] = tp;
                                 seatp++;
-                                if (seatp == 6)
+                                if (seatp == this.sePed.Length)
                                 {
                                     break;
                                 }
