@@ -75,7 +75,7 @@ public class Fix01Tests : IDisposable
         Assert.Equal(speed, f(5));
     }
 
-    // Job 1: key bindings
+    // Key bindings
     [Fact]
     public void NoKeyFileWritesTheDefaultsOnTheSixteenthTick()
     {
@@ -118,7 +118,7 @@ public class Fix01Tests : IDisposable
         Assert.Equal(1, Guards.MemberCount);
     }
 
-    // Jobs 2 to 5: guards
+    // Guards
     [Fact]
     public void AddGuardJoinsTheSelectedModelWithTheSelectedWeaponUpToSeven()
     {
@@ -177,7 +177,7 @@ public class Fix01Tests : IDisposable
         Assert.Equal(new[] { g[2] }, Guards);
     }
 
-    // Jobs 6 to 10: choices
+    // Choices
     [Fact]
     public void F6StepsTheGuardWeaponAndWraps()
     {
@@ -241,7 +241,7 @@ public class Fix01Tests : IDisposable
         Assert.Equal("nrg900", World.Vehicles.Single().Name);
     }
 
-    // Jobs 11 to 13: car and position
+    // Car and position
     [Fact]
     public void F4SpawnsTheSelectedCarNearThePlayer()
     {
@@ -278,7 +278,7 @@ public class Fix01Tests : IDisposable
         AssertShown("BLADE: Go Position: 1 2 3");
     }
 
-    // Jobs 14 to 19: the player
+    // The player
     [Fact]
     public void IKeepsThePlayerInvincibleWithAmmoEveryFourthTick()
     {
@@ -384,7 +384,7 @@ public class Fix01Tests : IDisposable
         Assert.Equal(270, car.Heading);
     }
 
-    // Job 20: guards drive, mode 1
+    // Guards drive, mode 1
     [Fact]
     public void ModeOneSeatsFourGuardsInADf8AfterEightTicks()
     {
@@ -467,7 +467,7 @@ public class Fix01Tests : IDisposable
         Assert.Equal(3, World.Vehicles.Count);
     }
 
-    // Job 21: guards drive, mode 2
+    // Guards drive, mode 2
     [Fact]
     public void ModeTwoGuardsTakeANearCarWhoseDriverIsSteeredEveryFourthTick()
     {
