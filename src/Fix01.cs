@@ -30,7 +30,7 @@ public class Fix01 : Script
     /// </summary>
     protected GTA.Group PseGroup;
     /// <summary>
-    /// Task sequence built once in the constructor and replayed by every enemy that MakeAEmp
+    /// Task sequence built once in the constructor and replayed by every enemy that MakeAnEnemy
     /// spawns.
     /// </summary>
     protected GTA.TaskSequence meTask;
@@ -81,7 +81,7 @@ public class Fix01 : Script
     protected int tankTick = 0;
 
     /// <summary>
-    /// Alternates the enemy weapon in MakeAEmp: false gives a shotgun, true an MP5, and the flag
+    /// Alternates the enemy weapon in MakeAnEnemy: false gives a shotgun, true an MP5, and the flag
     /// flips after each spawn.
     /// </summary>
     protected bool enemyGetsMp5 = false;
@@ -153,7 +153,7 @@ public class Fix01 : Script
     protected Queue<GTA.Vehicle> bom = new Queue<GTA.Vehicle>();
 
     /// <summary>
-    /// Enemies from MakeAEmp awaiting cleanup; Tick inspects one of them per tick in round-robin
+    /// Enemies from MakeAnEnemy awaiting cleanup; Tick inspects one of them per tick in round-robin
     /// order.
     /// </summary>
     protected Queue<GTA.Ped> enemies = new Queue<GTA.Ped>();
@@ -929,7 +929,7 @@ public class Fix01 : Script
     /// Shows the player's position, the model of the nearest ped and the name of the nearest
     /// vehicle, each searched within 5 units.
     /// </summary>
-    protected void ShowNikoSetoff()
+    protected void ShowNikoPosition()
     {
         string tt = "BLADE: Niko position: " + this.Player.Character.Position.ToString(" ");
         GTA.Ped btp = GTA.World.GetClosestPed(this.Player.Character.Position, 5f);
@@ -1162,7 +1162,7 @@ public class Fix01 : Script
     /// calls. It then starts the shared meTask sequence and queues the ped in enemies, so Tick
     /// disposes of it once it dies or is more than 200 units away.
     /// </summary>
-    protected void MakeAEmp()
+    protected void MakeAnEnemy()
     {
         GTA.Ped enemy = GTA.World.CreatePed("M_Y_Tourist_02", this.Player.Character.Position.Around(12), GTA.RelationshipGroup.Gang_Italian);
         // Gives it the player's current room so it appears in the same interior.
@@ -1376,7 +1376,7 @@ public class Fix01 : Script
     {
         if (isKeyPressed(this.UseKeys.Lshift))
         {
-            ShowNikoSetoff();
+            ShowNikoPosition();
         }
         else
         {
@@ -1527,7 +1527,7 @@ public class Fix01 : Script
     {
         if (isKeyPressed(this.UseKeys.Lshift))
         {
-            MakeAEmp();
+            MakeAnEnemy();
         }
         else if (isKeyPressed(this.UseKeys.Lctrl))
         {
